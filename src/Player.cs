@@ -1213,9 +1213,9 @@ public class Player : Characters
         // height.
         Transform a = agachado ? zonaDeImpacto : zonaDeImpacto_agachado;
         
-        // Only Perseo hurts enemies. Any other nombre targets the player layer with a fixed 50
+        // Only Licarion hurts enemies. Any other nombre targets the player layer with a fixed 50
         // damage, which TakeDamage applies to stamina when shielded and as 1 health otherwise.
-        if (nombre == Nombre.Perseo)
+        if (nombre == Personajes.Licarion)
         {
             Collider2D[] enemigos = Physics2D.OverlapCircleAll(a.position, hitRadius, capaDeEnemigos);
             foreach (var item in enemigos)
@@ -1351,8 +1351,8 @@ public class Player : Characters
     }    
 
     public void Refresh() {
-        if (nombre == Nombre.Perseo) {
-            // Only Perseo carries the Player tag, so lookups by tag find just that character.
+        if (nombre == Personajes.Licarion) {
+            // Only Licarion carries the Player tag, so lookups by tag find just that character.
             this.gameObject.tag = "Player";
         }
         else
@@ -1360,7 +1360,7 @@ public class Player : Characters
             this.gameObject.tag = "Untagged";
         }
         this.gameObject.name = nombre.ToString();
-        // The sprites array is indexed by the Nombre enum value, so its order must match the enum.
+        // The sprites array is indexed by the Personajes enum value, so its order must match the enum.
         sr.sprite = sprites[(int)nombre];
     }
 
