@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the host's scenes on the stand-in's frame loop, as the player would.</summary>
+static class Escena
+{
+    public static void Menu()
+    {
+        Escenas.Registrar();
+        Engine.Start("Menu Principal");
+        Engine.Frame();
+    }
+
+    /// <summary>The level, entered from the menu so that it has the Game Master.</summary>
+    public static Player Nivel()
+    {
+        Menu();
+        SceneManager.LoadScene("SampleScene");
+        Engine.Frames(2);
+        return GameObject.Find("Licarion").GetComponent<Player>();
+    }
+
+    /// <summary>Holds the buttons for some frames, then releases them.</summary>
+    public static void Pulsar(int frames, params string[] botones)
+    {
+        foreach (string b in botones) Input.SetButton(b, true);
+        Engine.Frames(frames);
+        Input.ReleaseAll();
+    }
+}
