@@ -586,6 +586,8 @@ public class Player : Characters
         // priority over the falling shape.
         AdaptarCollider();
         HeraHelerMe();        
+        HermesJump();
+        HermesFly();
         CheckIsDead();
     }
 
@@ -1211,7 +1213,7 @@ public class Player : Characters
         SoundManager.CrearSonido(audioClips[1], transform.position, true);
         // Chooses the hit point from the crouch flag, the same way Disparar chooses the arrow
         // height.
-        Transform a = agachado ? zonaDeImpacto : zonaDeImpacto_agachado;
+        Transform a = agachado ? zonaDeImpacto_agachado : zonaDeImpacto;
         
         // Only Licarion hurts enemies. Any other nombre targets the player layer with a fixed 50
         // damage, which TakeDamage applies to stamina when shielded and as 1 health otherwise.
@@ -1249,6 +1251,9 @@ public class Player : Characters
                 return;            
             case "Atenea":
                 favorAtenea+=1;
+                return;
+            case "Hera":
+                favorHera+=1;
                 return;
             case "Hermes":
                 favorHermes++;

@@ -28,6 +28,19 @@ static class Escena
     {
         foreach (string b in botones) Input.SetButton(b, true);
         Engine.Frames(frames);
-        Input.ReleaseAll();
+        foreach (string b in botones) Input.SetButton(b, false);
+    }
+}
+
+static class Campos
+{
+    public static T Leer<T>(object o, string campo) => (T)Escenas.Leer(o, campo);
+
+    /// <summary>Puts a character somewhere else at rest, as if it had walked there.</summary>
+    public static void Mover(Component c, float x, float y = 1)
+    {
+        c.transform.position = new Vector3(x, y, 0);
+        c.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Engine.Frames(2);
     }
 }
