@@ -70,9 +70,9 @@ public class Enemigo : MonoBehaviour
     {
         if (col.gameObject.tag == "Player")
         {
-            // Needs an object named exactly "Player" that has a TakeDamage method.
-            player = GameObject.Find("Player").GetComponent<Player>();
-            player.SendMessage("TakeDamage");
+            // The player that touched it takes the damage held in damage.
+            player = col.gameObject.GetComponent<Player>();
+            player.SendMessage("TakeDamage", damage);
         }
     }
 }
