@@ -41,7 +41,7 @@ public static class Program
         }
     }
 
-    /// <summary>The scene, the menu selection, the hero, each NPC and each dialogue bubble shown.</summary>
+    /// <summary>The scene, the menu selection, the hero, each NPC, each dialogue bubble shown and the HUD.</summary>
     public static string Vista()
     {
         string escena = SceneManager.GetActiveScene().name;
@@ -74,6 +74,10 @@ public static class Program
                 vista += $"\n    {locutor}: \"{texto}\"";
             }
         }
-        return vista;
+        Animator Hud(string nombre) => GameObject.Find(nombre).GetComponent<Animator>();
+        string orbes = string.Join(",", Enumerable.Range(0, 5).Select(i => Hud("Orbe " + i).GetCurrentAnimatorStateInfo(0))
+            .Select(e => new[] { "StandBy", "Generar", "Reposo", "Disminuir", "Restablecer" }.First(e.IsName)));
+        return vista + $"\n  HUD: vida {Hud("Orbe de Vida").GetFloat("Ids")} magia {Hud("Orbe de Aguante").GetFloat("value")}"
+            + $" escudo {Hud("Escudo").GetInteger("Born")} listo {Hud("Logo del Escudo").GetBool("ShieldIsReady")} orbes {orbes}";
     }
 }
