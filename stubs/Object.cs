@@ -60,7 +60,6 @@ namespace UnityEngine
             Engine.objects.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => active = value;
@@ -139,8 +138,6 @@ namespace UnityEngine
             get => father;
             set { father?.children.Remove(this); father = value; value?.children.Add(this); }
         }
-
-        public void SetParent(Transform p) => parent = p;
 
         public Vector3 lossyScale => father == null ? localScale : Vector3.Scale(father.lossyScale, localScale);
 

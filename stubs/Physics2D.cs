@@ -58,7 +58,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
         public float distance;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -202,7 +201,7 @@ namespace UnityEngine
                 }
                 if (!miss && enter <= exit && enter < hit.distance)
                 {
-                    hit = new RaycastHit2D { collider = c, distance = enter, point = origin + d * enter };
+                    hit = new RaycastHit2D { collider = c, distance = enter };
                 }
             }
             return hit.collider == null ? new RaycastHit2D() : hit;
