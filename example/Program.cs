@@ -57,7 +57,7 @@ public static class Program
         foreach (Characters c in GameObject.FindObjectsOfType<Characters>())
         {
             Vector3 p = c.transform.position;
-            vista += $"\n  {c.name} ({p.x:0.00}, {p.y:0.00})";
+            vista += $"\n  {c.gameObject.name} ({p.x:0.00}, {p.y:0.00})";
             if (c is Player j && !(bool)Escenas.Leer(c, "npc"))
             {
                 vista += $" {j.nuevoEstado} salud {j.saludActual}/{j.saludMax} aguante {j.aguanteActual:0} flechas {j.carcajActual}";

@@ -161,7 +161,7 @@ public class EscenaTests
     }
 
     [Fact]
-    public void Gizmos()
+    public void DibujosDelEditor()
     {
         Player p = Escena.Nivel();
         Player n = GameObject.Find("Nemesis").GetComponent<Player>();
