@@ -52,7 +52,7 @@ namespace UnityEngine
             Time.frameCount++;
             foreach (MonoBehaviour b in Behaviours())
             {
-                if (!b.started && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+                if (!b.started) { b.started = true; Send(b, "Start"); }
             }
             foreach (MonoBehaviour b in Behaviours()) Send(b, "FixedUpdate");
             Physics2D.Step();
@@ -105,13 +105,10 @@ namespace UnityEngine
 
         static IEnumerable<MonoBehaviour> Behaviours()
         {
-            var list = new List<MonoBehaviour>();
-            foreach (GameObject o in objects.ToArray())
+            foreach (MonoBehaviour b in Object.FindObjectsOfType<MonoBehaviour>())
             {
-                if (!o.activeInHierarchy) continue;
-                foreach (Component c in o.components) if (c is MonoBehaviour b && b.enabled) list.Add(b);
+                if (!b.destroyed && b.isActiveAndEnabled) yield return b;
             }
-            foreach (MonoBehaviour b in list) if (!b.destroyed && b.isActiveAndEnabled) yield return b;
         }
 
         internal static IEnumerable<GameObject> Tree(GameObject go)

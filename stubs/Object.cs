@@ -31,7 +31,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             var found = new List<T>();
-            foreach (GameObject o in Engine.objects) if (o.activeInHierarchy) foreach (Component c in o.components) if (c is T t) found.Add(t);
+            foreach (GameObject o in GameObject.Active()) foreach (Component c in o.components) if (c is T t) found.Add(t);
             return found.ToArray();
         }
 
@@ -91,7 +91,7 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<GameObject> Active()
+        internal static List<GameObject> Active()
         {
             return Engine.objects.FindAll(o => o.activeInHierarchy);
         }

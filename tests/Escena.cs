@@ -30,6 +30,13 @@ static class Escena
         Engine.Frames(frames);
         foreach (string b in botones) Input.SetButton(b, false);
     }
+
+    /// <summary>Runs frames until the condition holds, and fails if it never does.</summary>
+    public static void Hasta(System.Func<bool> condicion, int maximo = 600)
+    {
+        for (int i = 0; i < maximo && !condicion(); i++) Engine.Frame();
+        Assert.True(condicion());
+    }
 }
 
 static class Campos

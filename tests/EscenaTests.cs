@@ -10,12 +10,6 @@ public class EscenaTests
     static bool Globo(Characters c) => Campos.Leer<GameObject>(c, "globoDeDialogo").activeSelf;
     static string Linea(int i) => GameMaster.instancia.dialogos.lista[i].textoDelDialogo;
 
-    static void Hasta(System.Func<bool> condicion)
-    {
-        for (int i = 0; i < 900 && !condicion(); i++) Engine.Frame();
-        Assert.True(condicion());
-    }
-
     /// <summary>Lines 0 to 4 in turn, each in its speaker's bubble; Jump completes the first.</summary>
     static void Conversacion(Player p, Characters aldeano, string nombre)
     {
@@ -23,14 +17,14 @@ public class EscenaTests
         for (int i = 0; i < 5; i++)
         {
             Characters c = locutores[i];
-            Hasta(() => c.hablando || Globo(c) && Texto(c, "dialogo") == Linea(i));
+            Escena.Hasta(() => c.hablando || Globo(c) && Texto(c, "dialogo") == Linea(i));
             Assert.Equal(i % 4 == 1 || i == 4 ? "Licarion" : nombre, Texto(c, "locutor"));
             if (i == 0)
             {
                 Escena.Pulsar(1, "Jump");
                 Assert.False(c.hablando);
             }
-            Hasta(() => Texto(c, "dialogo") == Linea(i));
+            Escena.Hasta(() => Texto(c, "dialogo") == Linea(i));
             Engine.Frames(15);
             Escena.Pulsar(1, "Jump");
             Engine.Frames(15);
@@ -45,11 +39,11 @@ public class EscenaTests
         Player p = Escena.Nivel();
         Characters aldeano = GameObject.Find("Aldeano").GetComponent<Characters>();
         Input.SetAxis("Horizontal", 1);
-        Hasta(() => p.enCinematica);
+        Escena.Hasta(() => p.enCinematica);
         Input.ReleaseAll();
         Assert.True(aldeano.enCinematica);
         Assert.Equal(-1, aldeano.transform.localScale.x);
-        Hasta(() => aldeano.hablando);
+        Escena.Hasta(() => aldeano.hablando);
         Engine.Frame();
         Assert.Equal(2, aldeano.transform.position.x - p.transform.position.x, 0.2);
         Assert.Equal(0, aldeano.GetComponent<Rigidbody2D>().velocity.x);
@@ -89,7 +83,7 @@ public class EscenaTests
         Assert.StartsWith(Texto(p, "dialogo"), Linea(2));
         Assert.InRange(Texto(p, "dialogo").Length, 6, 12);
         Assert.Equal("Licarion", Texto(p, "locutor"));
-        Hasta(() => !p.hablando);
+        Escena.Hasta(() => !p.hablando);
         Assert.Equal(Linea(2), Texto(p, "dialogo"));
 
         GameMaster.instancia.velocidadDeDialogos = 0;

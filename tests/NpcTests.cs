@@ -6,12 +6,6 @@ public class NpcTests
     static Player Nemesis() => GameObject.Find("Nemesis").GetComponent<Player>();
     static float Vx(Component c) => c.GetComponent<Rigidbody2D>().velocity.x;
 
-    static void Hasta(System.Func<bool> condicion, int maximo = 600)
-    {
-        for (int i = 0; i < maximo && !condicion(); i++) Engine.Frame();
-        Assert.True(condicion());
-    }
-
     static GameObject Bloque(float x, float alto)
     {
         GameObject bloque = Escenas.Objeto("Bloque", new Vector3(x, alto / 2, 0), tag: "Ground", capa: Escenas.capaSuelo);
@@ -26,19 +20,19 @@ public class NpcTests
         Player n = Nemesis();
         Escenas.Campos(n, ("hostil", false));
         Campos.Mover(p, 23.5f);
-        Hasta(() => n.estado == Characters.Estados.Quieto);
+        Escena.Hasta(() => n.estado == Characters.Estados.Quieto);
         Assert.True(n.transform.position.x <= 22.05f);
         Engine.Frames(50);
         Assert.Equal(Characters.Estados.Quieto, n.estado);
         Engine.Frames(15);
         Assert.Equal(Characters.Estados.Deambulando, n.estado);
         Assert.True(Vx(n) > 0);
-        Hasta(() => n.estado == Characters.Estados.Quieto);
+        Escena.Hasta(() => n.estado == Characters.Estados.Quieto);
         Assert.True(n.transform.position.x >= 28);
 
         Escenas.Campos(n, ("giroInstantaneo", true));
         Engine.Frames(70);
-        Hasta(() => Vx(n) > 0);
+        Escena.Hasta(() => Vx(n) > 0);
         Assert.True(n.transform.position.x <= 22.05f);
         Assert.Equal(Characters.Estados.Deambulando, n.estado);
     }
@@ -50,7 +44,7 @@ public class NpcTests
         Player n = Nemesis();
         Escenas.Campos(n, ("hostil", false));
         GameObject escalon = Bloque(21, 0.4f);
-        Hasta(() => Campos.Leer<bool>(n, "botonVirtual"));
+        Escena.Hasta(() => Campos.Leer<bool>(n, "botonVirtual"));
         Engine.Frame();
         Assert.Equal(6f, n.GetComponent<Rigidbody2D>().velocity.y);
         Assert.False(Campos.Leer<bool>(n, "debeVolver"));
@@ -79,9 +73,9 @@ public class NpcTests
         Player n = Nemesis();
         Campos.Mover(p, 21, 6);
         Assert.NotEqual(Characters.Estados.Persiguiendo, n.estado);
-        Hasta(() => n.estado == Characters.Estados.Persiguiendo);
+        Escena.Hasta(() => n.estado == Characters.Estados.Persiguiendo);
         Assert.Equal(3f, Campos.Leer<float>(n, "velocidad"));
-        Hasta(() => n.estado == Characters.Estados.Atacando);
+        Escena.Hasta(() => n.estado == Characters.Estados.Atacando);
         Engine.Frames(20);
         Assert.Equal(4, p.saludActual);
         Input.SetButton("Fire 2", true);
@@ -91,8 +85,8 @@ public class NpcTests
         Input.ReleaseAll();
 
         Campos.Mover(p, 0);
-        Hasta(() => n.estado == Characters.Estados.Regresando);
-        Hasta(() => n.estado == Characters.Estados.Deambulando);
+        Escena.Hasta(() => n.estado == Characters.Estados.Regresando);
+        Escena.Hasta(() => n.estado == Characters.Estados.Deambulando);
         Assert.Equal(25, n.transform.position.x, 0.1);
         Assert.Equal(2f, Campos.Leer<float>(n, "velocidad"));
     }
