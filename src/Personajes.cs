@@ -150,7 +150,7 @@ public class Characters : MonoBehaviour
         cmShake = GameObject.Find("CM vcam1").GetComponent<CinemachineShake>();
 
         //Desactivamos la barra de salud
-        barraDeSalud.SetActive(false);
+        if (barraDeSalud != null) { barraDeSalud.SetActive(false); }
         //Todos los personajes arrancan sin hablar
         hablando = false;
         // The bubble starts hidden for every character, whether player or NPC.

@@ -38,6 +38,7 @@ public class EscenaTests
     {
         Player p = Escena.Nivel();
         Characters aldeano = GameObject.Find("Aldeano").GetComponent<Characters>();
+        Assert.False(Globo(aldeano));
         Input.SetAxis("Horizontal", 1);
         Escena.Hasta(() => p.enCinematica);
         Input.ReleaseAll();
