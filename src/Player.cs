@@ -544,6 +544,7 @@ public class Player : Characters
                 break;
             case PlayerState.Disparo_agachado:
                 //Disparando agachado
+                usaArco = Input.GetButtonDown("Fire 3") && carcajActual > 0 && puedeDisparar;
                 GetAnim();
                 if (animatorState.normalizedTime >= 1)
                 {

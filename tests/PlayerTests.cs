@@ -184,6 +184,16 @@ public class PlayerTests
         Engine.Frames(120);
         Assert.Equal(9, p.carcajActual);
 
+        // A crouched shot spends one arrow, even when the hero stands up as it ends.
+        p.carcajActual = 1;
+        Input.SetAxis("Vertical", -1);
+        Engine.Frames(2);
+        Disparar(p);
+        Engine.Frames(8);
+        Input.ReleaseAll();
+        Engine.Frames(60);
+        Assert.Equal(0, p.carcajActual);
+
         p.carcajActual = 0;
         Assert.Null(Disparar(p));
         Assert.Equal(Player.PlayerState.Quieto, p.nuevoEstado);
