@@ -231,13 +231,17 @@ public class GameMaster : MonoBehaviour
     void Awake()
     {
         // The first instance is kept. Any later copy, such as the one in a reloaded menu scene, is
-        // destroyed.
+        // destroyed, and hands its scene's menu objects to the kept one, whose own went with the
+        // scene it came from.
         if (instancia == null)
         {
             instancia = this;
         }
         else if (instancia != this)
         {
+            instancia.opcionesMenuPrincipal = opcionesMenuPrincipal;
+            instancia.cursor = cursor;
+            instancia.panel = panel;
             Destroy(gameObject);
         }
 

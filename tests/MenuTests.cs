@@ -47,6 +47,13 @@ public class MenuTests
         SceneManager.LoadScene("Menu Principal");
         Engine.Frames(2);
         Assert.Single(Object.FindObjectsOfType<GameMaster>());
+        // The kept Game Master works the reloaded menu's own options and panel.
+        Escena.Pulsar(1, "Menu Down");
+        Assert.Equal("Seleccionada", GameObject.Find("Opcion 1").GetComponent<TextMeshProUGUI>().font.name);
+        Escena.Pulsar(1, "Menu Up");
+        Escena.Pulsar(1, "Submit");
+        Engine.Frames(70);
+        Assert.Equal("SampleScene", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
