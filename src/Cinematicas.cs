@@ -69,11 +69,11 @@ public class Cinematicas : MonoBehaviour
         // The villager stops 2 units short of the player. For example, 7 units apart gives a walk
         // of 5 units to the left.
         float distancia = (Vector3.Distance(aldeano.transform.position, jugador.transform.position)) - 2;
-        Vector3 destino1 = new Vector3(aldeano.transform.position.x - distancia, aldeano.transform.position.y, aldeano.transform.position.z);
+        Vector3 destino = new Vector3(aldeano.transform.position.x - distancia, aldeano.transform.position.y, aldeano.transform.position.z);
 
         aldeano.mover = Characters.Mover.Izquierda;
         // The walking itself is driven by mover elsewhere; this only waits for the x target.
-        yield return new WaitUntil(() => aldeano.transform.position.x <= destino1.x);
+        yield return new WaitUntil(() => aldeano.transform.position.x <= destino.x);
         aldeano.mover = Characters.Mover.Ninguno;
 
         aldeano.Hablar(0);

@@ -36,12 +36,12 @@ public class Enemigo : MonoBehaviour
         // Integer division runs before the result becomes a float. For example, 90 * 100 / 120 =
         // 75, which gives a scale of 0.75.
         float percentage = currentHealth * 100 / maxHealth;
-        Vector3 movement = new Vector3(percentage / 100, barra.transform.localScale.y, barra.transform.localScale.z);
+        Vector3 newScale = new Vector3(percentage / 100, barra.transform.localScale.y, barra.transform.localScale.z);
 
-        barra.transform.localScale = movement;
+        barra.transform.localScale = newScale;
         // The reflection moves toward the real bar at animSpeed per second, so lost health shows
         // as a trailing strip.
-        reflejo.transform.localScale = Vector3.MoveTowards(reflejo.transform.localScale, movement, animSpeed * Time.deltaTime);
+        reflejo.transform.localScale = Vector3.MoveTowards(reflejo.transform.localScale, newScale, animSpeed * Time.deltaTime);
     }
 
     public void TakeDamage(int damage)

@@ -528,15 +528,15 @@ public class Characters : MonoBehaviour
         rb2d.velocity   = new Vector2(0f,   rb2d.velocity.y);
         animator.SetFloat("Speed X", Mathf.Abs(rb2d.velocity.x));
     }
-    IEnumerator Esperar(float s, bool b)
+    IEnumerator Esperar(float segundos, bool haciaDerecha)
     {
         esperando = true;
         estado = Estados.Quieto;
         Frenar();
         // The direction is set at the start of the wait, so the turn happens before the pause
         // rather than after it.
-        irHaciaDerecha = b;
-        yield return new WaitForSeconds(s);
+        irHaciaDerecha = haciaDerecha;
+        yield return new WaitForSeconds(segundos);
         estado = Estados.Deambulando;
         esperando = false;
     }
@@ -621,12 +621,12 @@ public class Characters : MonoBehaviour
     {
         globoDeDialogo.SetActive(false);
     }
-    IEnumerator Escribir(float s, string frase)
+    IEnumerator Escribir(float segundos, string frase)
     {
         foreach(char c in frase.ToCharArray())
         {
             dialogo.GetComponent<TextMeshProUGUI>().text += c;
-            yield return new WaitForSeconds(s);
+            yield return new WaitForSeconds(segundos);
         }
         hablando = false;
     }

@@ -189,14 +189,14 @@ public class Player : Characters
         }
 
         // Stamina can go below zero from one large hit, so the bar fill is floored at 0.
-        float v = aguanteActual / aguanteMax;
-        if (v < 0)
+        float nivelDeAguante = aguanteActual / aguanteMax;
+        if (nivelDeAguante < 0)
         {
-            v = 0;
+            nivelDeAguante = 0;
         }
-        indicadorAguante.fillAmount = v;
+        indicadorAguante.fillAmount = nivelDeAguante;
         // The trailing effect bar eases toward the real value at half the bar per second.
-        efectoAguante.fillAmount = Mathf.MoveTowards(efectoAguante.fillAmount, v, 0.5f * Time.deltaTime);
+        efectoAguante.fillAmount = Mathf.MoveTowards(efectoAguante.fillAmount, nivelDeAguante, 0.5f * Time.deltaTime);
         //Inputs de ataque y moverse
         usaArma = Input.GetButtonDown("Fire 1");
         usaEscudo = Input.GetButton("Fire 2") && puedeCubrir;
@@ -1120,8 +1120,8 @@ public class Player : Characters
             // on every object tagged Enemy, which must each have a Characters component.
             Curar(saludMax);
             carcajActual = carcajMax;
-            var array = GameObject.FindGameObjectsWithTag("Enemy");
-            foreach (var item in array)
+            var enemigos = GameObject.FindGameObjectsWithTag("Enemy");
+            foreach (var item in enemigos)
             {
                 item.GetComponent<Characters>().Revivir();
             }
@@ -1214,13 +1214,13 @@ public class Player : Characters
         SoundManager.CrearSonido(audioClips[1], transform.position, true);
         // Chooses the hit point from the crouch flag, the same way Disparar chooses the arrow
         // height.
-        Transform a = agachado ? zonaDeImpacto_agachado : zonaDeImpacto;
+        Transform puntoDeImpacto = agachado ? zonaDeImpacto_agachado : zonaDeImpacto;
         
         // Only Licarion hurts enemies. Any other nombre targets the player layer with a fixed 50
         // damage, which TakeDamage applies to stamina when shielded and as 1 health otherwise.
         if (nombre == Personajes.Licarion)
         {
-            Collider2D[] enemigos = Physics2D.OverlapCircleAll(a.position, hitRadius, capaDeEnemigos);
+            Collider2D[] enemigos = Physics2D.OverlapCircleAll(puntoDeImpacto.position, hitRadius, capaDeEnemigos);
             foreach (var item in enemigos)
             {
                 // Only colliders tagged Enemy on the enemy layer are damaged.
@@ -1231,8 +1231,8 @@ public class Player : Characters
                 }
             }            
         } else {
-            Collider2D[] jugador = Physics2D.OverlapCircleAll(a.position, hitRadius, capaDeJugador);
-            foreach (var item in jugador)
+            Collider2D[] jugadores = Physics2D.OverlapCircleAll(puntoDeImpacto.position, hitRadius, capaDeJugador);
+            foreach (var item in jugadores)
             {
                 item.GetComponent<Player>().TakeDamage(50f);
                 cmShake.Shake(intensidadAtaque, duracionAtaque);
