@@ -68,7 +68,7 @@ public class Cinematicas : MonoBehaviour
         aldeano.transform.localScale = new Vector3(-1f, 1f, 1f);
         // The villager stops 2 units short of the player. For example, 7 units apart gives a walk
         // of 5 units to the left.
-        float distancia = (Vector3.Distance(aldeano.transform.position, jugador.transform.position)) - 2;
+        float distancia = Vector3.Distance(aldeano.transform.position, jugador.transform.position) - 2;
         Vector3 destino = new Vector3(aldeano.transform.position.x - distancia, aldeano.transform.position.y, aldeano.transform.position.z);
 
         aldeano.mover = Characters.Mover.Izquierda;

@@ -600,8 +600,7 @@ public class Player : Characters
         // For example, 0.4 normalized on a 0.5 s clip gives 0.2 s. This keeps an air attack or air
         // shot continuous when it turns into its ground version on landing. normalizedTime keeps
         // growing past 1 on looping clips, so callers only overlap while it is below 0.95.
-        float newCurrentTime = (normalizedTime) * timeLength;
-        animator.PlayInFixedTime(newStateName, 0, newCurrentTime);
+        animator.PlayInFixedTime(newStateName, 0, normalizedTime * timeLength);
     }
 
     void GetAnim() {
@@ -1005,7 +1004,7 @@ public class Player : Characters
             tiempoRestanteDeSalto = tiempoTotalDeSalto;            
         }
 
-        if ((Input.GetButton("Jump")) && estaSaltando) {
+        if (Input.GetButton("Jump") && estaSaltando) {
             
             if (tiempoRestanteDeSalto > 0) {
                 
