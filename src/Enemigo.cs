@@ -19,12 +19,12 @@ public class Enemigo : MonoBehaviour
     public float damage = 0.2f;
 
     private Player player;
-    private Animator animatior;
+    private Animator animator;
 
     // Start is called before the first frame update
     void Start()
     {
-        animatior = GetComponent<Animator>();
+        animator = GetComponent<Animator>();
 
         currentHealth = maxHealth;
         barraDeSalud.SetActive(false);
@@ -52,7 +52,7 @@ public class Enemigo : MonoBehaviour
         currentHealth -= damage;
         barra.GetComponent<Animator>().Play("reflex");
         StartCoroutine(HideHealth(delay));
-        animatior.Play("Damage");
+        animator.Play("Damage");
 
         if (currentHealth <= 0)
         {

@@ -10,7 +10,7 @@ public class Orbes : MonoBehaviour
 
     public enum Tipo { Vida, Magia, }
 
-    private int valorDeReferecia;
+    private int valorDeReferencia;
     private Animator animator;
     private Player player;
 
@@ -23,11 +23,11 @@ public class Orbes : MonoBehaviour
 
         if (tipo == Tipo.Vida)
         {
-            valorDeReferecia = player.saludActual;
+            valorDeReferencia = player.saludActual;
         }
         else
         {
-            valorDeReferecia = player.magiaActual;
+            valorDeReferencia = player.magiaActual;
         }
     }
 
@@ -36,16 +36,16 @@ public class Orbes : MonoBehaviour
     {
         if (tipo == Tipo.Vida)
         {
-            valorDeReferecia = player.saludActual;
+            valorDeReferencia = player.saludActual;
         }
         else
         {
-            valorDeReferecia = player.magiaActual;
+            valorDeReferencia = player.magiaActual;
         }
 
         // Each state is checked before playing, so each change fires once. For example, with
         // valorRequerido 20, health 25 shows the orb and a drop to 20 starts Disminuir.
-        if (valorDeReferecia > valorRequerido)
+        if (valorDeReferencia > valorRequerido)
         {
             if (animator.GetCurrentAnimatorStateInfo(0).IsName("StandBy"))
             {
@@ -56,7 +56,7 @@ public class Orbes : MonoBehaviour
                 animator.Play("Restablecer");
             }
         }
-        else if (valorDeReferecia <= valorRequerido)
+        else if (valorDeReferencia <= valorRequerido)
         {
             // Any other state is left alone until the animator itself reaches Reposo.
             if (animator.GetCurrentAnimatorStateInfo(0).IsName("Reposo"))

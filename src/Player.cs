@@ -46,7 +46,7 @@ public class Player : Characters
     float hermesJumpCounter;
     int hermesCount;
     int hermesCharge = 2;
-    float flyCurrenTime, flyMaxTime;
+    float flyCurrentTime, flyMaxTime;
     bool canfly;
 
     [Header("Disparo de flechas")]
@@ -580,7 +580,7 @@ public class Player : Characters
         if (puedeSaltar)
         {
             hermesCount = 0;
-            flyCurrenTime = 0f;
+            flyCurrentTime = 0f;
             canfly = true;
         }
         // Runs after the state switch so the collider matches this frame's state. Crouching takes
@@ -1332,11 +1332,11 @@ public class Player : Characters
                 rb2d.gravityScale = 0f;
                 rb2d.velocity = new Vector2(rb2d.velocity.x, -2f);
 
-                if (flyCurrenTime < flyMaxTime)
+                if (flyCurrentTime < flyMaxTime)
                 {
-                    flyCurrenTime += Time.deltaTime;
+                    flyCurrentTime += Time.deltaTime;
                 }
-                else if (flyCurrenTime >= flyMaxTime)
+                else if (flyCurrentTime >= flyMaxTime)
                 {
                     canfly = false;
                     rb2d.gravityScale = 3f;
