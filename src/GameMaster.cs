@@ -114,10 +114,10 @@ public class GameMaster : MonoBehaviour
             XmlSerializer serializer = new XmlSerializer(typeof(ListaDeHabilidades));
 
             StringReader reader = new StringReader(_xml.text);
-            ListaDeHabilidades todosLosHabilidades = serializer.Deserialize(reader) as ListaDeHabilidades;
+            ListaDeHabilidades todasLasHabilidades = serializer.Deserialize(reader) as ListaDeHabilidades;
 
             reader.Close();
-            return todosLosHabilidades;
+            return todasLasHabilidades;
         }
     }
 

@@ -600,7 +600,7 @@ public class Characters : MonoBehaviour
         hablando = true;
         // indiceDelDialogo must be a valid index into the dialogue list. Speaker names are indexed
         // by the Personajes enum value, so that list must follow the enum order.
-        string textoQuiero = gm.dialogos.lista[indiceDelDialogo].textoDelDialogo;
+        string frase = gm.dialogos.lista[indiceDelDialogo].textoDelDialogo;
 
         // The text is cleared before typing, because Escribir appends one character at a time.
         dialogo.GetComponent<TextMeshProUGUI>().text = "";
@@ -615,7 +615,7 @@ public class Characters : MonoBehaviour
             return;
         }
         // The reference is kept so CompletarDialogo can stop the typing and show the full line.
-        ultimoDialogo = StartCoroutine(Escribir(gm.velocidadDeDialogos, textoQuiero));
+        ultimoDialogo = StartCoroutine(Escribir(gm.velocidadDeDialogos, frase));
     }
     public void NoHablar()
     {
